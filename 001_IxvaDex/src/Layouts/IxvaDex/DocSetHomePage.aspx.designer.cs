@@ -1,0 +1,6 @@
+namespace IxvaDex.Layouts.IxvaDex
+{
+    public class DocSetHomePage
+    {
+    }
+}
