@@ -1,0 +1,92 @@
+// Stand-in for SharePoint's site collection and web objects over the in-memory site store.
+using System;
+using System.Web;
+
+namespace Microsoft.SharePoint
+{
+    public class SPSite : IDisposable
+    {
+        private SPWeb _rootWeb;
+
+        public SPSite(string requestUrl)
+        {
+            Url = requestUrl.TrimEnd('/');
+        }
+
+        public string Url { get; }
+
+        public string ServerRelativeUrl => new Uri(Url).AbsolutePath;
+
+        public SPWeb RootWeb => _rootWeb ?? (_rootWeb = new SPWeb(this));
+
+        /// <summary>The site has only its root web.</summary>
+        public SPWeb OpenWeb() => new SPWeb(this);
+
+        public void Dispose()
+        {
+            _rootWeb?.Dispose();
+            _rootWeb = null;
+        }
+    }
+
+    public class SPWeb : IDisposable
+    {
+        internal SPWeb(SPSite site)
+        {
+            Site = site;
+        }
+
+        public SPSite Site { get; }
+
+        public bool AllowUnsafeUpdates { get; set; }
+
+        public SPFieldCollection Fields => new SPFieldCollection(SiteStore.Current);
+
+        public SPContentTypeCollection ContentTypes => new SPContentTypeCollection(SiteStore.Current);
+
+        public SPUser CurrentUser => new SPUser(HttpContext.Current?.User?.Identity?.Name);
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class SPUser
+    {
+        internal SPUser(string loginName)
+        {
+            LoginName = string.IsNullOrEmpty(loginName) ? "anonymous" : loginName;
+            UserToken = new SPUserToken(LoginName);
+        }
+
+        public string LoginName { get; }
+
+        public SPUserToken UserToken { get; }
+    }
+
+    public class SPUserToken
+    {
+        internal SPUserToken(string loginName)
+        {
+            LoginName = loginName;
+        }
+
+        internal string LoginName { get; }
+    }
+
+    public class SPException : Exception
+    {
+        public SPException(string message) : base(message)
+        {
+        }
+    }
+}
+
+namespace Microsoft.SharePoint.Security
+{
+    // Stand-in: the feature receiver imports this namespace; nothing of it is used.
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class SharePointPermissionAttribute : Attribute
+    {
+    }
+}
