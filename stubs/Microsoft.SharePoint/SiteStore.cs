@@ -36,17 +36,23 @@ namespace Microsoft.SharePoint
         {
             lock (this)
             {
-                Fields.RemoveAll(f => f.InternalName == field.InternalName);
-                Fields.Add(field.Clone());
+                Save(Fields, Fields.FindIndex(f => f.InternalName == field.InternalName), field.Clone());
             }
+        }
+
+        private static void Save<T>(List<T> items, int index, T item)
+        {
+            if (index < 0)
+                items.Add(item);
+            else
+                items[index] = item;
         }
 
         internal void SaveContentType(SPContentType contentType)
         {
             lock (this)
             {
-                ContentTypes.RemoveAll(c => c.Id.Equals(contentType.Id));
-                ContentTypes.Add(contentType.Clone());
+                Save(ContentTypes, ContentTypes.FindIndex(c => c.Id.Equals(contentType.Id)), contentType.Clone());
             }
         }
     }
