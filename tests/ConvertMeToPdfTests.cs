@@ -21,6 +21,7 @@ namespace QuataTor.Tests
 
         private static void WriteDocx(string path, string text)
         {
+            File.Delete(path);
             using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
             {
                 void Part(string name, string xml)
