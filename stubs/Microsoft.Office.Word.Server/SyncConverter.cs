@@ -34,15 +34,11 @@ namespace Microsoft.Office.Word.Server.Conversions
 
     public class ConversionItemInfo
     {
-        internal ConversionItemInfo(string inputFile, string outputFile, string errorMessage)
+        internal ConversionItemInfo(string errorMessage)
         {
-            InputFile = inputFile;
-            OutputFile = outputFile;
             ErrorMessage = errorMessage;
         }
 
-        public string InputFile { get; }
-        public string OutputFile { get; }
         public bool Succeeded => ErrorMessage == null;
         public string ErrorMessage { get; }
     }
@@ -63,9 +59,9 @@ namespace Microsoft.Office.Word.Server.Conversions
             string input = SiteFile(inputFile);
             string output = SiteFile(outputFile);
             if (input == null || !File.Exists(input))
-                return new ConversionItemInfo(inputFile, outputFile, "The input file does not exist.");
+                return new ConversionItemInfo("The input file does not exist.");
             if (output == null || !Directory.Exists(Path.GetDirectoryName(output)))
-                return new ConversionItemInfo(inputFile, outputFile, "The output location does not exist.");
+                return new ConversionItemInfo("The output location does not exist.");
 
             string work = Path.Combine(Path.GetTempPath(), "wordconversion-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(work);
@@ -86,10 +82,10 @@ namespace Microsoft.Office.Word.Server.Conversions
                     soffice.WaitForExit();
                     string converted = Path.Combine(work, Path.GetFileNameWithoutExtension(input) + "." + format);
                     if (!File.Exists(converted))
-                        return new ConversionItemInfo(inputFile, outputFile, "The conversion failed: " + log);
+                        return new ConversionItemInfo("The conversion failed: " + log);
                     File.Copy(converted, output, true);
                 }
-                return new ConversionItemInfo(inputFile, outputFile, null);
+                return new ConversionItemInfo(null);
             }
             finally
             {

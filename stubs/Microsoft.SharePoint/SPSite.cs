@@ -56,7 +56,7 @@ namespace Microsoft.SharePoint
         internal SPUser(string loginName)
         {
             LoginName = string.IsNullOrEmpty(loginName) ? "anonymous" : loginName;
-            UserToken = new SPUserToken(LoginName);
+            UserToken = new SPUserToken();
         }
 
         public string LoginName { get; }
@@ -66,12 +66,9 @@ namespace Microsoft.SharePoint
 
     public class SPUserToken
     {
-        internal SPUserToken(string loginName)
+        internal SPUserToken()
         {
-            LoginName = loginName;
         }
-
-        internal string LoginName { get; }
     }
 
     public class SPException : Exception
