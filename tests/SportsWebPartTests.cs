@@ -61,6 +61,14 @@ namespace QuataTor.Tests
         }
 
         [Fact]
+        public void SavingAgainStoresTheNewDefault()
+        {
+            Save(ValidTerm);
+            Assert.Equal("", Error(Save("Serena Williams|87e0a4bc-8a49-480c-923b-230256d785cb")));
+            Assert.Equal("-1;#Serena Williams|87e0a4bc-8a49-480c-923b-230256d785cb", Picker(Visit()));
+        }
+
+        [Fact]
         public void FreeTextIsRefusedAndClearsTheDefault()
         {
             Save(ValidTerm);

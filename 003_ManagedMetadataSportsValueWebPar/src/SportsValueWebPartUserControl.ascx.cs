@@ -52,12 +52,12 @@ namespace ManagedMetadata.SportsValueWebPart
                         }
                     }
 
-                    // Only the message is set here; execution continues, and the dereferences
-                    // below throw into the outer catch, which replaces this text with the
-                    // exception message.
+                    // Without the group there are no term sets to build the columns from; the
+                    // message is shown and the web part stops here.
                     if (_termGroup == null)
                     {
                         ErrorMessage.Text = string.Format("The SharePoint term group 'Sports' is currently unavailable.");
+                        return;
                     }
 
                     // On postback _athleteTermSet stays null here, so the Athletes column is only
@@ -89,7 +89,8 @@ namespace ManagedMetadata.SportsValueWebPart
         private void CreateMMSSiteColumns(string fieldName, string internalFieldName, TermSet termSet)
         {
             var site = SPContext.Current.Site;
-            using (var web = site.OpenWeb())
+            // The root web, where the picker and the save read the column, also on a subsite page.
+            using (var web = site.OpenWeb(site.ServerRelativeUrl))
             {
                 web.AllowUnsafeUpdates = true;
 
@@ -124,6 +125,10 @@ namespace ManagedMetadata.SportsValueWebPart
         {
             base.CreateChildControls();
 
+            // OnInit has already shown why the 'Sports' group is missing.
+            if (_termGroup == null)
+                return;
+
             // Reloaded on every request because OnInit assigns it only on first load.
             _athleteTermSet = _termGroup.TermSets["Athletes"];
 
@@ -151,13 +156,15 @@ namespace ManagedMetadata.SportsValueWebPart
         }
         protected void BtnSiteColumnSaveClick(object sender, EventArgs e)
         {
+            // Without the 'Sports' group the picker is not set up; OnInit's message stays.
+            if (_termGroup == null)
+                return;
+
             ErrorMessage.Text = string.Empty;
 
             AddSiteColumnsToContentTypes();
 
-            // Reads the field from the root web, while AddSiteColumnsToContentTypes works on the
-            // web returned by OpenWeb for the current site; these are the same web only when that
-            // is the root web.
+            // Reads the field from the root web, the web AddSiteColumnsToContentTypes also opens.
             var taxField = SPContext.Current.Site.RootWeb.Fields.GetFieldByInternalName(WebTaggingControl.Attributes["InternalName"]) as TaxonomyField;
             if (!string.IsNullOrEmpty(WebTaggingControl.Text))
             {
@@ -192,14 +199,15 @@ namespace ManagedMetadata.SportsValueWebPart
         }
         private void AddSiteColumnsToContentTypes()
         {
-            using (var web = SPContext.Current.Site.OpenWeb())
+            using (var web = SPContext.Current.Site.OpenWeb(SPContext.Current.Site.ServerRelativeUrl))
             {
                 var parentContentType = web.ContentTypes[new SPContentTypeId("0x010100a5313eb770254aadb50f4795775093e6")];
                 var taxField = web.Fields.GetFieldByInternalName(WebTaggingControl.Attributes["InternalName"]) as TaxonomyField;
                 var fieldLink = new SPFieldLink(taxField);
-                parentContentType.FieldLinks.Add(fieldLink);
-                // Update(true, false) pushes the new field link to child content types; a second
-                // save adds the same link again.
+                // A content type links a column once; a later save finds the link already there.
+                if (parentContentType.FieldLinks[taxField.Id] == null)
+                    parentContentType.FieldLinks.Add(fieldLink);
+                // Update(true, false) pushes the field link to child content types.
                 parentContentType.Update(true, false);
             }
         }

@@ -128,7 +128,16 @@ namespace Microsoft.SharePoint
 
         public int Count => _links.Count;
 
-        public void Add(SPFieldLink fieldLink) => _links.Add(fieldLink);
+        /// <summary>The link to the field of that id, or null.</summary>
+        public SPFieldLink this[Guid id] => _links.FirstOrDefault(l => l.Id == id);
+
+        /// <summary>A content type links a field once: a second link of that name throws.</summary>
+        public void Add(SPFieldLink fieldLink)
+        {
+            if (_links.Any(l => l.Name == fieldLink.Name))
+                throw new SPException("The content type already has a link named \"" + fieldLink.Name + "\".");
+            _links.Add(fieldLink);
+        }
 
         public IEnumerator<SPFieldLink> GetEnumerator() => _links.GetEnumerator();
 

@@ -22,6 +22,11 @@ namespace Microsoft.SharePoint
         /// <summary>The site has only its root web.</summary>
         public SPWeb OpenWeb() => new SPWeb(this);
 
+        /// <summary>The web at that server-relative URL, which can only be the root web.</summary>
+        public SPWeb OpenWeb(string strUrl) => strUrl.TrimEnd('/') == ServerRelativeUrl.TrimEnd('/')
+            ? new SPWeb(this)
+            : throw new System.IO.FileNotFoundException("There is no web at " + strUrl + ".");
+
         public void Dispose()
         {
             _rootWeb?.Dispose();
