@@ -56,6 +56,20 @@ namespace QuataTor.Tests
         }
 
         [Fact]
+        public void DocFileKeepsItsSourceAndGetsAPdf()
+        {
+            string name = "plans-" + Guid.NewGuid().ToString("N");
+            string source = Path.Combine(Library, name + ".doc");
+            WriteDocx(source, "Plans for the toy fair");
+            byte[] before = File.ReadAllBytes(source);
+
+            Assert.Equal(HttpStatusCode.Found, Get("?ItemUrl=/sites/quavator/Shared%20Documents/" + name + ".doc").StatusCode);
+
+            Assert.Equal(before, File.ReadAllBytes(source));
+            Assert.True(File.Exists(Path.Combine(Library, name + ".pdf")));
+        }
+
+        [Fact]
         public void BadItemUrlStopsBeforeAnyConversion()
         {
             WriteDocx(Path.Combine(Library, "bad.docx"), "Not to be converted");

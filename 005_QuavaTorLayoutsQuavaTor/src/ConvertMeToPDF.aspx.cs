@@ -21,7 +21,7 @@ namespace QuavaTor.Layouts.QuavaTor
                 String strItemUrl = Request.QueryString["ItemUrl"];
 
                 // Full URL of the site host, without the server-relative part
-                String strFullQexWordUrl = Site.Url.Replace(Site.ServerRelativeUrl, "");
+                String strFullQexWordUrl = new Uri(Site.Url).GetLeftPart(UriPartial.Authority);
 
                 // build full URL to document
                 String strFullUrlToDoc = strFullQexWordUrl + strItemUrl;
@@ -39,8 +39,8 @@ namespace QuavaTor.Layouts.QuavaTor
                     throw new SPException("Invalid item URL.");
                 }
 
-                // Output PDF file which will be underneath - build PDF link
-                String strPDFFile = strFullUrlToDoc.ToLower().Replace("docx", "pdf");
+                // Output PDF file which will be underneath - build PDF link: only the extension changes
+                String strPDFFile = System.IO.Path.ChangeExtension(strFullUrlToDoc.ToLower(), ".pdf");
 
                 // Library URL for updates below
                 String strLibURL = strFullUrlToDoc.Remove(strFullUrlToDoc.LastIndexOf('/'));
@@ -63,6 +63,8 @@ namespace QuavaTor.Layouts.QuavaTor
 
                 // Convert the file.
                 ConversionItemInfo results = converter.Convert(strFullUrlToDoc, strPDFFile);
+                if (!results.Succeeded)
+                    throw new SPException(results.ErrorMessage);
 
                 // Redirect to library
                 Response.Redirect(strLibURL);
