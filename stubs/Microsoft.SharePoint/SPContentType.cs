@@ -66,7 +66,7 @@ namespace Microsoft.SharePoint
             foreach (var child in store.ContentTypes.Where(c => c.Id.IsChildOf(Id)).ToList())
             {
                 var copy = child.Clone();
-                foreach (var link in FieldLinks.Where(l => !copy.FieldLinks.Any(c => c.Id == l.Id)))
+                foreach (var link in FieldLinks.Where(l => copy.FieldLinks[l.Id] == null))
                     copy.FieldLinks.Add(link);
                 store.SaveContentType(copy);
             }
